@@ -1,0 +1,8 @@
+namespace MitaNix.IISCheckPasswordStatus.Models
+{
+    public enum AuthenticationResult
+    {
+        InvokeApplication,
+        InvokeUrl
+    }
+}
