@@ -1,7 +1,7 @@
 namespace MitaNix.IISCheckPassword.Install {
     public class Actions {
 
-        public const string MitaNixEventSourceLogName = "Northwind IISADMPWD Check Password Status";
+        public const string MitaNixEventSourceLogName = "Fabrikam IISADMPWD Check Password Status";
 
         private const int Success = 0;
 

@@ -48,7 +48,7 @@ namespace MitaNix.IISCheckPasswordStatus.Utils
                     configData = System.Web.HttpContext.Current.Application[AppSettingsLoggingConfigDataKey] as LoggingConfigData;
                 else
                     configData = LoggingService.GetLoggingConfiguration(
-                        "Fabrikam IIS Check Password Status",
+                        MvcApplication.MitaNixEventSourceLogName,
                         string.Format(@"{0}\MitaNixError.log", HttpContext.Current.Server.MapPath(@"~/Logs")));
 
                 return configData;

@@ -1,0 +1,1 @@
+<%@ Application Inherits="MitaNix.IISCheckPasswordStatus.MvcApplication" Language="C#" %>
