@@ -1,0 +1,1 @@
+<%@ Application Inherits="MitaNix.IISChangePassword.MvcApplication" Language="C#" %>
