@@ -1,7 +1,10 @@
 #!/usr/bin/env bash
 # Serves one of the web apps on 127.0.0.1 the way IIS would: nginx in front of fastcgi-mono-server4.
-# Usage: ./serve.sh 004_MitaNix 8004   (or 003_MitaNixIISChangePassword 8003); ./serve.sh stop
-# Starts (or starts anew) the directory stand-in, builds the app into its site's bin/, then serves it.
+# Usage: ./serve.sh check   (Check Password Status, 004, on port 8004)
+#        ./serve.sh change  (Change Password, 003, on port 8003)
+#        ./serve.sh stop
+# Starts (or starts anew) the directory stand-in, builds the app into its site's bin/, registers its
+# event log source as the installer would, then serves it. Mono's event log is kept under $run/eventlog.
 set -eu
 top=$(cd "$(dirname "$0")" && pwd)
 run=${SERVE_DIR:-/tmp/mitanix-serve}
@@ -9,12 +12,20 @@ if [ "${1:-}" = stop ]; then
   for p in "$run"/*.pid; do [ -f "$p" ] && kill "$(cat "$p")" 2>/dev/null; rm -f "$p"; done
   exit 0
 fi
-site="$top/${1:?site folder}"; port=${2:?port}; fcgi=$((port + 1000)); name=$(basename "$site")
+case "${1:?check or change}" in
+  check) site="$top/004_MitaNix"; port=8004 ;;
+  change) site="$top/003_MitaNixIISChangePassword"; port=8003 ;;
+  *) echo "usage: $0 check|change|stop" >&2; exit 2 ;;
+esac
+fcgi=$((port + 1000)); name=$(basename "$site")
+export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$run/eventlog"
 mkdir -p "$run/eventlog" "$run/$name"
 [ -f "$run/$name-fcgi.pid" ] && kill "$(cat "$run/$name-fcgi.pid")" 2>/dev/null || true
 [ -f "$run/$name-nginx.pid" ] && kill "$(cat "$run/$name-nginx.pid")" 2>/dev/null || true
 "$top/stubs/directory/start.sh"
 dotnet build "$site" -nologo -v q
+dotnet build "$top/examples/Installer" -nologo -v q
+mono "$top/examples/Installer/bin/Debug/net48/Installer.exe" "$1"
 cat > "$run/$name/nginx.conf" <<CONF
 worker_processes 1;
 pid $run/$name-nginx.pid;
@@ -37,7 +48,7 @@ http {
 }
 CONF
 cd "$site"
-MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$run/eventlog" nohup fastcgi-mono-server4 \
+nohup fastcgi-mono-server4 \
   /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/$name/fastcgi.log" 2>&1 &
 echo $! > "$run/$name-fcgi.pid"
 nginx -c "$run/$name/nginx.conf"
