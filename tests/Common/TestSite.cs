@@ -130,11 +130,21 @@ namespace MitaNix.Tests
             }
         }
 
+        /// <summary>
+        /// An attribute of the account in the directory stand-in; null when there is no such account.
+        /// </summary>
         public static string Read(string account, string attribute)
         {
             using (var entry = new DirectoryEntry(Directory + "cn=" + account + "," + Users, "cn=svc," + Users, "Svc-Pa55word"))
             {
-                return Convert.ToString(entry.Properties[attribute].Value);
+                try
+                {
+                    return Convert.ToString(entry.Properties[attribute].Value);
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
             }
         }
 
