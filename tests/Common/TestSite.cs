@@ -25,7 +25,7 @@ namespace MitaNix.Tests
         {
             get
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                string dir = Path.GetDirectoryName(typeof(TestSite).Assembly.Location);
                 while (!File.Exists(Path.Combine(dir, "Security.slnx")))
                 {
                     dir = Path.GetDirectoryName(dir.TrimEnd('/'));
