@@ -470,6 +470,8 @@ namespace MitaNix.Shared.Licensing
                         // Create a span element and add the node to the body.
                         root.insertBefore(messageNode, firstChildNode);
                     }
+                    else
+                        root.appendChild(messageNode);
                 }",
                     true);
             }
