@@ -11,8 +11,7 @@ namespace MitaNix.IISChangePassword
 {
     public class MvcApplication : System.Web.HttpApplication
     {
-        // Product information, name and MitaNix Event Viewer log general source name constants
-        public const string ProductName = "IISADMPWD Change Password";
+        // MitaNix Event Viewer log source name, the one 002 registers
         public const string MitaNixEventSourceLogName = "Northwind Directory IISADMPWD Change Password";
 
         private static MitaNixLicenseStatus _mitaNixLicenseStatus;
