@@ -31,7 +31,6 @@ namespace System.DirectoryServices.AccountManagement
     {
         public PrincipalContext(ContextType contextType, string name, string container, ContextOptions options, string userName, string password)
         {
-            ContextType = contextType;
             Name = name;
             Container = container;
             UserName = userName;
@@ -41,8 +40,6 @@ namespace System.DirectoryServices.AccountManagement
             if ((options & ContextOptions.Signing) != 0) AuthenticationType |= AuthenticationTypes.Signing;
             if ((options & ContextOptions.Sealing) != 0) AuthenticationType |= AuthenticationTypes.Sealing;
         }
-
-        public ContextType ContextType { get; private set; }
 
         public string Name { get; private set; }
 
