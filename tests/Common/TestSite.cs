@@ -51,7 +51,6 @@ namespace MitaNix.Tests
                 System.IO.Directory.Delete(Root, true);
             }
             System.IO.Directory.CreateDirectory(Root + "App_Data");
-            ResetSettings();
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Root + "eventlog");
             AppDomain.CurrentDomain.SetData(".appPath", Root);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
