@@ -38,5 +38,25 @@ namespace MitaNix.Tests
             var helper = new EncryptionHelper(EncryptionHelper.SymmProvEnum.DES) { Key = "<ENCRYPTION_KEY_PLACEHOLDER>" };
             Assert.Equal("New-Pa55word", helper.Decrypt(saved.ADServiceAccountPassword));
         }
+
+        [Fact]
+        public void PostWithoutTheFormsAntiForgeryTokenIsRefused()
+        {
+            var result = TestSite.Invoke(TestSite.Controller(new AdminController(), "", "POST"), "Index");
+
+            Assert.Equal("Error", Assert.IsType<ViewResult>(result).ViewName);
+            Assert.Contains("HttpAntiForgeryException", File.ReadAllText(TestSite.Root + "Logs/MitaNixError.log"));
+        }
+
+        [Fact]
+        public void SettingsAreReadWhileAnotherRequestReadsThem()
+        {
+            using (File.OpenRead(TestSite.SettingsFile))
+            {
+                var result = TestSite.Controller(new AdminController()).Index();
+
+                Assert.Equal("Change Password", ((AppSettingsData)Assert.IsType<ViewResult>(result).Model).ApplicationName);
+            }
+        }
     }
 }

@@ -55,5 +55,25 @@ namespace MitaNix.Tests
             TestSite.Controller(new AdminController()).Index(Posted(), "", "1");
             Assert.Equal("", Saved().ADServiceAccountPassword);
         }
+
+        [Fact]
+        public void PostWithoutTheFormsAntiForgeryTokenIsRefused()
+        {
+            var result = TestSite.Invoke(TestSite.Controller(new AdminController(), "", "POST"), "Index");
+
+            Assert.Equal("Error", Assert.IsType<ViewResult>(result).ViewName);
+            Assert.Contains("HttpAntiForgeryException", File.ReadAllText(TestSite.Root + "Logs/MitaNixError.log"));
+        }
+
+        [Fact]
+        public void SettingsAreReadWhileAnotherRequestReadsThem()
+        {
+            using (File.OpenRead(TestSite.SettingsFile))
+            {
+                var result = TestSite.Controller(new AdminController()).Index();
+
+                Assert.Equal("Check Password Status", ((AppSettingsData)Assert.IsType<ViewResult>(result).Model).ApplicationName);
+            }
+        }
     }
 }

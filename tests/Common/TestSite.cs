@@ -89,18 +89,18 @@ namespace MitaNix.Tests
             doc.Save(SettingsFile);
         }
 
-        public static HttpContext NewRequest(string query, string acceptLanguage = null)
+        public static HttpContext NewRequest(string query, string acceptLanguage = null, string verb = "GET")
         {
-            HttpContext.Current = new HttpContext(new Request(Root, query, acceptLanguage));
+            HttpContext.Current = new HttpContext(new Request(Root, query, acceptLanguage, verb));
             return HttpContext.Current;
         }
 
         /// <summary>
         /// Gives the controller the request context MVC would, with custom errors on as in Web.config.
         /// </summary>
-        public static T Controller<T>(T controller, string query = "") where T : Controller
+        public static T Controller<T>(T controller, string query = "", string verb = "GET") where T : Controller
         {
-            var context = new CustomErrorsOn(NewRequest(query));
+            var context = new CustomErrorsOn(NewRequest(query, null, verb));
             var routeData = new RouteData();
             routeData.Values["controller"] = typeof(T).Name.Replace("Controller", "");
             routeData.Values["action"] = "Index";
@@ -205,12 +205,19 @@ namespace MitaNix.Tests
         {
             private readonly string root;
             private readonly string acceptLanguage;
+            private readonly string verb;
 
-            public Request(string root, string query, string acceptLanguage)
+            public Request(string root, string query, string acceptLanguage, string verb)
                 : base("/", root, "", query, new StringWriter())
             {
                 this.root = root;
                 this.acceptLanguage = acceptLanguage;
+                this.verb = verb;
+            }
+
+            public override string GetHttpVerbName()
+            {
+                return verb;
             }
 
             public override string GetKnownRequestHeader(int index)

@@ -20,6 +20,7 @@ namespace MitaNix.IISChangePassword.Controllers
         /// clears it and otherwise the stored one is kept
         /// </summary>
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Index(AppSettingsData appSettings, string newpassword, string dirtyflag)
         {
             if (!string.IsNullOrEmpty(newpassword))

@@ -29,7 +29,7 @@ namespace MitaNix.IISChangePassword.Utils
 
                 try
                 {
-                    using (FileStream fs = new FileStream(appSettingsFilePath, FileMode.Open))
+                    using (FileStream fs = new FileStream(appSettingsFilePath, FileMode.Open, FileAccess.Read))
                     {
                         return new XmlSerializer(typeof(AppSettingsData)).Deserialize(fs) as AppSettingsData;
                     }

@@ -26,6 +26,7 @@ using System.DirectoryServices.AccountManagement;
     /// </summary>
     /// <returns>Admin view.</returns>
     [HttpPost]
+    [ValidateAntiForgeryToken]
     public ActionResult Index(AppSettingsData appSettings, string newpassword, string dirtyflag)
     {
       if (!string.IsNullOrEmpty(newpassword))

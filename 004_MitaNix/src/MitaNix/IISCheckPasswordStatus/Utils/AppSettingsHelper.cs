@@ -87,7 +87,7 @@ namespace MitaNix.IISCheckPasswordStatus.Utils
             {
                 if (File.Exists(appSettingsFilePath))
                 {
-                    using (FileStream fs = new FileStream(appSettingsFilePath, FileMode.Open))
+                    using (FileStream fs = new FileStream(appSettingsFilePath, FileMode.Open, FileAccess.Read))
                     {
                         try
                         {
