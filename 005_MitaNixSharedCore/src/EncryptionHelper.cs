@@ -98,6 +98,7 @@ namespace MitaNix.Shared.Core
         public EncryptionHelper(System.Security.Cryptography.SymmetricAlgorithm serviceProvider)
         {
             mobjCryptoService = serviceProvider;
+            Vector = string.Empty;
         }
 
         /// <summary>
@@ -112,7 +113,7 @@ namespace MitaNix.Shared.Core
                 return string.Empty;
             }
             //Turn input into byte array for encryption
-            byte[] bytIn = System.Text.ASCIIEncoding.ASCII.GetBytes(source);
+            byte[] bytIn = System.Text.Encoding.UTF8.GetBytes(source);
             MemoryStream msOut = new MemoryStream();
             //Assign our key from crypto service to the encrypting key field ascii encoded
 
@@ -137,23 +138,23 @@ namespace MitaNix.Shared.Core
         public string DecryptToHashBase64(string source)
         {
             MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(ASCIIEncoding.ASCII.GetBytes(Decrypt(source))));
+            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
         }
         public string DecryptToHash(string source)
         {
             MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Encoding.ASCII.GetString(mD5CryptoServiceProvider.ComputeHash(ASCIIEncoding.ASCII.GetBytes(Decrypt(source))));
+            return Encoding.GetEncoding("iso-8859-1").GetString(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
 
         }
         public string Hash(string source)
         {
             MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Encoding.ASCII.GetString(mD5CryptoServiceProvider.ComputeHash(ASCIIEncoding.ASCII.GetBytes(source)));
+            return Encoding.GetEncoding("iso-8859-1").GetString(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(source)));
         }
         public string HashBase64(string source)
         {
             MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(ASCIIEncoding.ASCII.GetBytes(source)));
+            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(source)));
         }
         /// <summary>
         /// The option to decrypt text
@@ -177,14 +178,16 @@ namespace MitaNix.Shared.Core
             mobjCryptoService.IV = this.GetLegalIV(Vector, mobjCryptoService.IV.Length);
 
             // Create a symmetric encryptor from our key
-            ICryptoTransform decryptor = mobjCryptoService.CreateDecryptor();
+            using (ICryptoTransform decryptor = mobjCryptoService.CreateDecryptor())
 
             // Read bytes from the stream
-            CryptoStream csStream = new CryptoStream(msOut, decryptor, CryptoStreamMode.Read);
+            using (CryptoStream csStream = new CryptoStream(msOut, decryptor, CryptoStreamMode.Read))
 
             // Turn the output from the read into a StreamReader, to read out the entire stream as a string
-            StreamReader srStream = new StreamReader(csStream);
-            return srStream.ReadToEnd();
+            using (StreamReader srStream = new StreamReader(csStream))
+            {
+                return srStream.ReadToEnd();
+            }
         }
 
         public string CreateMd5Hash(string input)
@@ -206,7 +209,7 @@ namespace MitaNix.Shared.Core
             if (valueToHash.Length > 0)
             {
 
-                string valueToHashEncoded = Encrypt(salt + valueToHash + salt);
+                string valueToHashEncoded = string.IsNullOrEmpty(Key) ? salt + valueToHash + salt : Encrypt(salt + valueToHash + salt);
                 return CreateMd5Hash(valueToHashEncoded);
             }
             else

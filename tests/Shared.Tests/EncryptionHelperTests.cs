@@ -39,5 +39,21 @@ namespace MitaNix.Tests
             Assert.Equal(helper.CreateMd5Hash(helper.Encrypt("saltabcsalt")), helper.GetDigest("abc", "salt"));
             Assert.Equal(string.Empty, helper.GetDigest("", "salt"));
         }
+
+        [Fact]
+        public void NonAsciiTextAndEveryHashByteAreKept()
+        {
+            var helper = new EncryptionHelper("key", "vector");
+
+            Assert.Equal("Pässwörd-€", helper.Decrypt(helper.Encrypt("Pässwörd-€")));
+            Assert.NotEqual(helper.HashBase64("Pässword"), helper.HashBase64("Pössword"));
+            Assert.NotEqual(helper.Hash("Pa55word-61092"), helper.Hash("Pa55word-126283"));
+        }
+
+        [Fact]
+        public void DigestWithoutKeyDiffersPerValue()
+        {
+            Assert.NotEqual(new EncryptionHelper().GetDigest("abc", "salt"), new EncryptionHelper().GetDigest("abd", "salt"));
+        }
     }
 }
