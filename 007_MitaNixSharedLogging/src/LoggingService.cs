@@ -228,7 +228,7 @@ namespace MitaNix.Shared.Logging
                 loggingConfig.EventLogSource = "Application";
             }
 
-            EventLog log;
+            EventLog log = null;
             try
             {
                 log = new EventLog();
@@ -252,6 +252,13 @@ namespace MitaNix.Shared.Logging
             {
                 throw new MitaNixException(string.Format("Error writing to the {0} event log with event log source of {1}.",
                     loggingConfig.EventLog, loggingConfig.EventLogSource), ex);
+            }
+            finally
+            {
+                if (log != null)
+                {
+                    log.Dispose();
+                }
             }
         }
 
