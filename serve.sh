@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Serves one of the web apps on 127.0.0.1 the way IIS would: nginx in front of fastcgi-mono-server4.
-# Usage: ./serve.sh check   (Check Password Status, 004, on port 8004)
-#        ./serve.sh change  (Change Password, 003, on port 8003)
+# Usage: ./serve.sh check   (Check Password Status, on port 8004)
+#        ./serve.sh change  (Change Password, on port 8003)
 #        ./serve.sh stop
 # Starts (or starts anew) the directory stand-in, builds the app into its site's bin/, registers its
 # event log source as the installer would, then serves it. Mono's event log is kept under $run/eventlog.
@@ -13,8 +13,8 @@ if [ "${1:-}" = stop ]; then
   exit 0
 fi
 case "${1:?check or change}" in
-  check) site="$top/004_MitaNix"; port=8004 ;;
-  change) site="$top/003_MitaNixIISChangePassword"; port=8003 ;;
+  check) site="$top/MitaNix.IISCheckPasswordStatus"; port=8004 ;;
+  change) site="$top/MitaNix.IISChangePassword"; port=8003 ;;
   *) echo "usage: $0 check|change|stop" >&2; exit 2 ;;
 esac
 fcgi=$((port + 1000)); name=$(basename "$site")

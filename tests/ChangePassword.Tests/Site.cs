@@ -16,7 +16,7 @@ namespace MitaNix.Tests
 
         public static void Start()
         {
-            TestSite.Create("003_MitaNixIISChangePassword");
+            TestSite.Create("MitaNix.IISChangePassword");
             TestSite.ResetSettings();
             if (!started)
             {

@@ -40,7 +40,7 @@ namespace MitaNix.Tests
         [Fact]
         public void RegisteringALicenceSavesItAndShowsTheMessage()
         {
-            string settings = Path.Combine(TestSite.Repository, "004_MitaNix/App_Data/AppSettingsData.xml");
+            string settings = Path.Combine(TestSite.Repository, "MitaNix.IISCheckPasswordStatus/App_Data/AppSettingsData.xml");
             string shipped = File.ReadAllText(settings);
             try
             {

@@ -16,7 +16,7 @@ namespace MitaNix.Tests
 
         public static void Start()
         {
-            TestSite.Create("004_MitaNix");
+            TestSite.Create("MitaNix.IISCheckPasswordStatus");
             TestSite.ResetSettings();
             if (!started)
             {

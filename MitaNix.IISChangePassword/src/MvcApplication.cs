@@ -11,7 +11,7 @@ namespace MitaNix.IISChangePassword
 {
     public class MvcApplication : System.Web.HttpApplication
     {
-        // MitaNix Event Viewer log source name, the one 002 registers
+        // MitaNix Event Viewer log source name, the one the installer action registers
         public const string MitaNixEventSourceLogName = "Northwind Directory IISADMPWD Change Password";
 
         private static MitaNixLicenseStatus _mitaNixLicenseStatus;
