@@ -101,11 +101,11 @@ namespace MitaNix.IISCheckPasswordStatus
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
 
-            Application["LoggingConfigData"] = LoggingService.GetLoggingConfiguration(
+            Application[AppSettingsHelper.AppSettingsLoggingConfigDataKey] = LoggingService.GetLoggingConfiguration(
                 MitaNixEventSourceLogName,
                 String.Format(@"{0}\MitaNixError.log", Server.MapPath(@"~/Logs")));
 
-            Application["TracingService"] = TracingService.GetTracingService(
+            Application[AppSettingsHelper.AppSettingsTracingServiceKey] = TracingService.GetTracingService(
                 "WebADIISCheckPasswordStatusApplicationTrace",
                 "Emits trace output for the Fabrikam IIS Check Password Status application");
 
