@@ -45,21 +45,21 @@ namespace MitaNix.IISCheckPasswordStatus.Utils
 
                     throw new MitaNixException(message, ex);
                 }
-                catch (System.ComponentModel.Win32Exception ex2)
+                catch (System.ComponentModel.Win32Exception ex)
                 {
                     string message = string.Format(Resources.Views.ErrorOpeningFile, appSettings.AuthSuccessPath);
 
-                    LoggingService.LogException(AppSettingsHelper.LoggingConfiguration, ex2, message, -1);
+                    LoggingService.LogException(AppSettingsHelper.LoggingConfiguration, ex, message, -1);
 
-                    throw new MitaNixException(message, ex2);
+                    throw new MitaNixException(message, ex);
                 }
-                catch (Exception ex3)
+                catch (Exception ex)
                 {
                     string message = string.Format("Generic exception starting the process at {0}.", appSettings.AuthSuccessPath);
 
-                    LoggingService.LogException(AppSettingsHelper.LoggingConfiguration, ex3, message, -1);
+                    LoggingService.LogException(AppSettingsHelper.LoggingConfiguration, ex, message, -1);
 
-                    throw new MitaNixException(message, ex3);
+                    throw new MitaNixException(message, ex);
                 }
             }
         }
@@ -72,14 +72,12 @@ namespace MitaNix.IISCheckPasswordStatus.Utils
         {
             if (appSettings != null && !string.IsNullOrEmpty(appSettings.AuthSuccessPath))
             {
-                System.Web.Mvc.RedirectResult redirect = new RedirectResult(appSettings.AuthSuccessPath);
-                return redirect;
+                return new RedirectResult(appSettings.AuthSuccessPath);
             }
             else
             {
                 // Go to the default error page
-                System.Web.Mvc.RedirectResult redirect = new RedirectResult("~/Shared/Error");
-                return redirect;
+                return new RedirectResult("~/Shared/Error");
             }
         }
     }
