@@ -4,7 +4,7 @@ namespace MitaNix.IISCheckPasswordStatus.Controllers
   using System.Web.Mvc;
   using MitaNix.IISCheckPasswordStatus.Utils;
   using MitaNix.IISCheckPasswordStatus.Models;
-using System.DirectoryServices.AccountManagement;
+  using System.DirectoryServices.AccountManagement;
 
   [LicenseCheckAction]
   public class AdminController : BaseController
@@ -15,8 +15,7 @@ using System.DirectoryServices.AccountManagement;
     /// <returns>Admin view.</returns>
     public ActionResult Index()
     {      
-      var appSettings = AppSettingsHelper.AppSettings;
-      this.ViewData.Model = appSettings;
+      this.ViewData.Model = AppSettingsHelper.AppSettings;
 
       return View();
     }

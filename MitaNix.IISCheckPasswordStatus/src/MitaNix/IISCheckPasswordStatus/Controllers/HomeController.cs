@@ -40,7 +40,7 @@ namespace MitaNix.IISCheckPasswordStatus.Controllers
 
 
             // Get the active directory interface we're to use
-            MitaNix.IISCheckPasswordStatus.Models.AppSettingsData appSettings = AppSettingsHelper.AppSettings;
+            AppSettingsData appSettings = AppSettingsHelper.AppSettings;
 
             try
             {
@@ -48,11 +48,11 @@ namespace MitaNix.IISCheckPasswordStatus.Controllers
 
 
                 // Check if password is expired if using AD binding
-                if ((appSettings.ContextType == System.DirectoryServices.AccountManagement.ContextType.ApplicationDirectory ||
-                    appSettings.ContextType == System.DirectoryServices.AccountManagement.ContextType.Domain))
+                if ((appSettings.ContextType == ContextType.ApplicationDirectory ||
+                    appSettings.ContextType == ContextType.Domain))
                 {
                     // First try to see if password is already expired
-                    if (ADHelper.GetPasswordExpirationDate(accountName) < System.DateTime.Now)
+                    if (ADHelper.GetPasswordExpirationDate(accountName) < DateTime.Now)
                         pwAlreadyExpired = true;
                 }
 
@@ -65,9 +65,9 @@ namespace MitaNix.IISCheckPasswordStatus.Controllers
                         // check on authentication result
                         switch (appSettings.AuthResult)
                         {
-                            case MitaNix.IISCheckPasswordStatus.Models.AuthenticationResult.InvokeApplication:
+                            case AuthenticationResult.InvokeApplication:
                                 return Content(AppHelper.InvokeApplication(appSettings));
-                            case MitaNix.IISCheckPasswordStatus.Models.AuthenticationResult.InvokeUrl:
+                            case AuthenticationResult.InvokeUrl:
                                 return AppHelper.GetUriContent(appSettings);
                             default:
                                 // Missing AuthResult data.  Error 

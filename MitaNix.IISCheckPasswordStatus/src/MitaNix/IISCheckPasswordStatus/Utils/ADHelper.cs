@@ -1,5 +1,5 @@
 using System;
-                                 using System.Security.Principal;
+using System.Security.Principal;
 using System.Web;
 using System.DirectoryServices.AccountManagement;
 using System.Security.Authentication;
