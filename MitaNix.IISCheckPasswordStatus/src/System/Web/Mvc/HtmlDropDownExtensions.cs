@@ -20,7 +20,7 @@ namespace System.Web.Mvc
         /// <returns>The drop down list markup</returns>
         public static MvcHtmlString EnumDropDownList<TEnum>(this HtmlHelper htmlHelper, string name, TEnum selectedValue)
         {
-            var selectList = from TEnum e in Enum.GetValues(typeof(TEnum)).Cast<TEnum>().OrderBy(s => s.ToString(), StringComparer.CurrentCultureIgnoreCase)
+            var selectList = from e in Enum.GetValues(typeof(TEnum)).Cast<TEnum>().OrderBy(s => s.ToString(), StringComparer.CurrentCultureIgnoreCase)
                              select new SelectListItem
                              {
                                  Text = e.ToString(),
