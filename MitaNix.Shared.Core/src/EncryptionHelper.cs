@@ -137,24 +137,20 @@ namespace MitaNix.Shared.Core
         }
         public string DecryptToHashBase64(string source)
         {
-            MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
+            return Convert.ToBase64String(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
         }
         public string DecryptToHash(string source)
         {
-            MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Encoding.GetEncoding("iso-8859-1").GetString(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
+            return Encoding.GetEncoding("iso-8859-1").GetString(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(Decrypt(source))));
 
         }
         public string Hash(string source)
         {
-            MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Encoding.GetEncoding("iso-8859-1").GetString(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(source)));
+            return Encoding.GetEncoding("iso-8859-1").GetString(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(source)));
         }
         public string HashBase64(string source)
         {
-            MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(mD5CryptoServiceProvider.ComputeHash(Encoding.UTF8.GetBytes(source)));
+            return Convert.ToBase64String(new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(source)));
         }
         /// <summary>
         /// The option to decrypt text
