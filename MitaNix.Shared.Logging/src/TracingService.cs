@@ -54,11 +54,8 @@ namespace MitaNix.Shared.Logging
 		{
 			// A new Lazy is built on every call and read at once, so each call returns a separate
 			// instance and the thread-safety mode has no lasting effect.
-			return new Lazy<TracingService>(() =>
-			{
-				var instance = new TracingService(traceSwitchName, traceSwitchDescription);
-				return instance;
-			}, System.Threading.LazyThreadSafetyMode.ExecutionAndPublication).Value;
+			return new Lazy<TracingService>(() => new TracingService(traceSwitchName, traceSwitchDescription),
+				System.Threading.LazyThreadSafetyMode.ExecutionAndPublication).Value;
 		}
 
 		/// <summary>
