@@ -58,7 +58,7 @@ namespace System.DirectoryServices.AccountManagement
 
         internal DirectoryEntry GetEntry(string distinguishedName, string userName, string password)
         {
-            return new DirectoryEntry(ServerPath + distinguishedName, userName, password, AuthenticationType);
+            return new Entry(ServerPath + distinguishedName, userName, password, AuthenticationType);
         }
 
         public void Dispose()
@@ -96,7 +96,7 @@ namespace System.DirectoryServices.AccountManagement
         {
             string value = EscapeFilterValue(identityValue);
             using (DirectoryEntry root = context.GetEntry(context.Container, context.UserName, context.Password))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, string.Format("(|(sAMAccountName={0})(cn={0}))", value)))
+            using (DirectorySearcher searcher = new Searcher(root, string.Format("(|(sAMAccountName={0})(cn={0}))", value)))
             {
                 SearchResult found = searcher.FindOne();
                 return found == null ? null : new UserPrincipal(context, found);
@@ -171,6 +171,46 @@ namespace System.DirectoryServices.AccountManagement
         private static string EscapeFilterValue(string value)
         {
             return value.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
+        }
+    }
+
+    // Mono's LDAP client can throw NullReferenceException from Disconnect when its reader thread ends
+    // first, as the server closes the connection on unbind; the connection is closed all the same.
+    internal class Entry : DirectoryEntry
+    {
+        public Entry(string path, string userName, string password, AuthenticationTypes authenticationType)
+            : base(path, userName, password, authenticationType)
+        {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            try
+            {
+                base.Dispose(disposing);
+            }
+            catch (NullReferenceException)
+            {
+            }
+        }
+    }
+
+    internal class Searcher : DirectorySearcher
+    {
+        public Searcher(DirectoryEntry searchRoot, string filter)
+            : base(searchRoot, filter)
+        {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            try
+            {
+                base.Dispose(disposing);
+            }
+            catch (NullReferenceException)
+            {
+            }
         }
     }
 }

@@ -115,17 +115,19 @@ namespace MitaNix.Tests
         public static bool Binds(string account, string password)
         {
             string dn = "cn=" + account + "," + Users;
+            var entry = new DirectoryEntry(Directory + dn, dn, password);
             try
             {
-                using (var entry = new DirectoryEntry(Directory + dn, dn, password))
-                {
-                    entry.RefreshCache();
-                    return true;
-                }
+                entry.RefreshCache();
+                return true;
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                Close(entry);
             }
         }
 
@@ -134,16 +136,31 @@ namespace MitaNix.Tests
         /// </summary>
         public static string Read(string account, string attribute)
         {
-            using (var entry = new DirectoryEntry(Directory + "cn=" + account + "," + Users, "cn=svc," + Users, "Svc-Pa55word"))
+            var entry = new DirectoryEntry(Directory + "cn=" + account + "," + Users, "cn=svc," + Users, "Svc-Pa55word");
+            try
             {
-                try
-                {
-                    return Convert.ToString(entry.Properties[attribute].Value);
-                }
-                catch (Exception)
-                {
-                    return null;
-                }
+                return Convert.ToString(entry.Properties[attribute].Value);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            finally
+            {
+                Close(entry);
+            }
+        }
+
+        // Mono's LDAP client can throw NullReferenceException from Disconnect when the server has
+        // closed the connection first; it is closed all the same.
+        private static void Close(DirectoryEntry entry)
+        {
+            try
+            {
+                entry.Dispose();
+            }
+            catch (NullReferenceException)
+            {
             }
         }
 

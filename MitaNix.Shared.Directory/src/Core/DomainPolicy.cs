@@ -14,19 +14,27 @@ namespace MitaNix.Shared.Directory.Core
         /// <param name="domainRoot">The domain root entry, as ADManagement.GetDirectoryContext gives it</param>
         public DomainPolicy(DirectoryEntry domainRoot)
         {
-            using (DirectorySearcher searcher = new DirectorySearcher(domainRoot, "(objectClass=*)", new[] { "maxPwdAge" }, SearchScope.Base))
+            try
             {
-                SearchResult result = searcher.FindOne();
+                using (DirectorySearcher searcher = new DirectorySearcher(domainRoot, "(objectClass=*)", new[] { "maxPwdAge" }, SearchScope.Base))
+                {
+                    SearchResult result = searcher.FindOne();
 
-                // maxPwdAge is a negative count of 100-nanosecond intervals; 0 or the smallest
-                // Int64 means passwords never expire.
-                long maxPwdAge = result == null || result.Properties["maxPwdAge"].Count == 0
-                    ? 0
-                    : Convert.ToInt64(result.Properties["maxPwdAge"][0]);
+                    // maxPwdAge is a negative count of 100-nanosecond intervals; 0 or the smallest
+                    // Int64 means passwords never expire.
+                    long maxPwdAge = result == null || result.Properties["maxPwdAge"].Count == 0
+                        ? 0
+                        : Convert.ToInt64(result.Properties["maxPwdAge"][0]);
 
-                MaxPasswordAge = maxPwdAge == 0 || maxPwdAge == long.MinValue
-                    ? TimeSpan.MaxValue
-                    : TimeSpan.FromTicks(Math.Abs(maxPwdAge));
+                    MaxPasswordAge = maxPwdAge == 0 || maxPwdAge == long.MinValue
+                        ? TimeSpan.MaxValue
+                        : TimeSpan.FromTicks(Math.Abs(maxPwdAge));
+                }
+            }
+            catch (NullReferenceException) when (MaxPasswordAge != TimeSpan.Zero)
+            {
+                // Mono's LDAP client can throw from Disconnect when the server has closed the
+                // connection first; the policy has been read by then.
             }
         }
 
